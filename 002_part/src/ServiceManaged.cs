@@ -45,6 +45,20 @@ class ServiceManaged
         }
     }
 
+    public static void SendTick(IntPtr hService, string symbol, IntPtr hTick)
+    {
+        try
+        {
+            GCHandle pinnedService = GCHandle.FromIntPtr(hService);
+            ExportService exportService = (ExportService)pinnedService.Target;
+            exportService.SendTick(symbol, (QExport.MqlTick)Marshal.PtrToStructure(hTick, typeof(QExport.MqlTick)));
+        }
+        catch (Exception exc)
+        {
+            MessageBox.Show(exc.Message, "SendTick");
+        }
+    }
+
     public static void RegisterSymbol(IntPtr hService, string symbol)
     {
         try
