@@ -83,4 +83,25 @@ public class Tests
             service.Close();
         }
     }
+
+    [Fact]
+    public unsafe void TerminalCallsThroughModule1ReachAClient()
+    {
+        fixed (char* server = "mt5", symbol = "EURUSD")
+        {
+            long hService = Module1.CreateExportService(server);
+            var client = new Client();
+            client.Channel.Subscribe();
+            var tick = new MqlTick { Bid = 1.1, Ask = 1.2 };
+            Module1.RegisterSymbol(hService, symbol);
+            Module1.SendTick(hService, symbol, &tick);
+            Module1.UnregisterSymbol(hService, symbol);
+            Assert.Equal("+EURUSD", client.Next());
+            Assert.Equal("EURUSD 1.1 1.2", client.Next());
+            Assert.Equal("-EURUSD", client.Next());
+
+            Module1.DestroyExportService(hService);
+            Assert.ThrowsAny<Exception>(() => new Client().Channel.Subscribe());
+        }
+    }
 }

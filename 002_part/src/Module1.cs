@@ -15,7 +15,7 @@ class Module1
 
     internal unsafe static void DestroyExportService(long hService)
     {
-        IntPtr ptrhService = new IntPtr((int)hService);
+        IntPtr ptrhService = new IntPtr(hService);
         ServiceManaged.DestroyExportService(ptrhService);
     }
 
@@ -23,19 +23,19 @@ class Module1
     {
         // The tick pointer is wrapped without being read here.
         IntPtr ptrhTick = new IntPtr(hTick);
-        IntPtr ptrhService = new IntPtr((int)hService);
+        IntPtr ptrhService = new IntPtr(hService);
         ServiceManaged.SendTick(ptrhService, new string(symbol), ptrhTick);
     }
 
     internal unsafe static void RegisterSymbol(long hService, char* symbol)
     {
-        IntPtr ptrhService = new IntPtr((int)hService);
+        IntPtr ptrhService = new IntPtr(hService);
         ServiceManaged.RegisterSymbol(ptrhService, new string(symbol));
     }
 
     internal unsafe static void UnregisterSymbol(long hService, char* symbol)
     {
-        IntPtr ptrhService = new IntPtr((int)hService);
+        IntPtr ptrhService = new IntPtr(hService);
         ServiceManaged.UnregisterSymbol(ptrhService, new string(symbol));
     }
     #endregion
