@@ -2,8 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.ServiceModel;
+using System.Windows.Forms;
 using QExport;
 using QExport.Service;
+using WindowsClient;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -102,6 +104,38 @@ public class Tests
 
             Module1.DestroyExportService(hService);
             Assert.ThrowsAny<Exception>(() => new Client().Channel.Subscribe());
+        }
+    }
+
+    static void PumpUntil(Func<bool> shown)
+    {
+        for (var waited = Stopwatch.StartNew(); !shown(); Application.DoEvents())
+            Assert.True(waited.ElapsedMilliseconds < 10000);
+    }
+
+    [Fact]
+    public void WindowsClientGridShowsTheQuotesTheServiceSends()
+    {
+        var service = new ExportService("mt5");
+        service.Open();
+        try
+        {
+            var form = new MainForm();
+            form.Show();
+            var grid = (DataGridView)form.Controls[0];
+            service.RegisterSymbol("EURUSD");
+            service.SendTick("EURUSD", new MqlTick { Bid = 1.1, Ask = 1.2 });
+            PumpUntil(() => grid.Rows.Count == 1 && (double)grid.Rows[0].Cells["Ask"].Value == 1.2);
+            Assert.Equal("EURUSD", grid.Rows[0].Cells["Symbol"].Value);
+            Assert.Equal(1.1, grid.Rows[0].Cells["Bid"].Value);
+
+            service.UnregisterSymbol("EURUSD");
+            PumpUntil(() => grid.Rows.Count == 0);
+            form.Close();
+        }
+        finally
+        {
+            service.Close();
         }
     }
 }
