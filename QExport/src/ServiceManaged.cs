@@ -16,8 +16,8 @@ class ServiceManaged
             exportService.Open();
             // A normal GCHandle keeps the service reachable while only native code holds it, and
             // its IntPtr form is the opaque handle given to the host.
-            GCHandle pinnedService = GCHandle.Alloc(exportService);
-            hService = GCHandle.ToIntPtr(pinnedService);
+            GCHandle serviceHandle = GCHandle.Alloc(exportService);
+            hService = GCHandle.ToIntPtr(serviceHandle);
         }
         catch (Exception exc)
         {
@@ -32,12 +32,12 @@ class ServiceManaged
     {
         try
         {
-            GCHandle pinnedService = GCHandle.FromIntPtr(hService);
-            ExportService exportService = (ExportService)pinnedService.Target;
+            GCHandle serviceHandle = GCHandle.FromIntPtr(hService);
+            ExportService exportService = (ExportService)serviceHandle.Target;
             // Close runs before Free because the handle is the only thing keeping the service
             // alive.
             exportService.Close();
-            pinnedService.Free();
+            serviceHandle.Free();
         }
         catch (Exception exc)
         {
@@ -49,8 +49,8 @@ class ServiceManaged
     {
         try
         {
-            GCHandle pinnedService = GCHandle.FromIntPtr(hService);
-            ExportService exportService = (ExportService)pinnedService.Target;
+            GCHandle serviceHandle = GCHandle.FromIntPtr(hService);
+            ExportService exportService = (ExportService)serviceHandle.Target;
             exportService.SendTick(symbol, (QExport.MqlTick)Marshal.PtrToStructure(hTick, typeof(QExport.MqlTick)));
         }
         catch (Exception exc)
@@ -65,8 +65,8 @@ class ServiceManaged
         {
             // Expects a handle returned by CreateExportService that has not been passed to
             // DestroyExportService.
-            GCHandle pinnedService = GCHandle.FromIntPtr(hService);
-            ExportService exportService = (ExportService)pinnedService.Target;
+            GCHandle serviceHandle = GCHandle.FromIntPtr(hService);
+            ExportService exportService = (ExportService)serviceHandle.Target;
             exportService.RegisterSymbol(symbol);
         }
         catch (Exception exc)
@@ -79,8 +79,8 @@ class ServiceManaged
     {
         try
         {
-            GCHandle pinnedService = GCHandle.FromIntPtr(hService);
-            ExportService exportService = (ExportService)pinnedService.Target;
+            GCHandle serviceHandle = GCHandle.FromIntPtr(hService);
+            ExportService exportService = (ExportService)serviceHandle.Target;
             exportService.UnregisterSymbol(symbol);
         }
         catch (Exception exc)
