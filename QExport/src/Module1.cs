@@ -10,33 +10,28 @@ class Module1
     {
         IntPtr hService = ServiceManaged.CreateExportService(new string(serverName));
         // Widened to long so the handle crosses the native boundary as a fixed 64-bit value.
-        return (long)hService.ToPointer();
+        return hService.ToInt64();
     }
 
     internal unsafe static void DestroyExportService(long hService)
     {
-        IntPtr ptrhService = new IntPtr(hService);
-        ServiceManaged.DestroyExportService(ptrhService);
+        ServiceManaged.DestroyExportService(new IntPtr(hService));
     }
 
     internal unsafe static void SendTick(long hService, char* symbol, void* hTick)
     {
         // The tick pointer is wrapped without being read here.
-        IntPtr ptrhTick = new IntPtr(hTick);
-        IntPtr ptrhService = new IntPtr(hService);
-        ServiceManaged.SendTick(ptrhService, new string(symbol), ptrhTick);
+        ServiceManaged.SendTick(new IntPtr(hService), new string(symbol), new IntPtr(hTick));
     }
 
     internal unsafe static void RegisterSymbol(long hService, char* symbol)
     {
-        IntPtr ptrhService = new IntPtr(hService);
-        ServiceManaged.RegisterSymbol(ptrhService, new string(symbol));
+        ServiceManaged.RegisterSymbol(new IntPtr(hService), new string(symbol));
     }
 
     internal unsafe static void UnregisterSymbol(long hService, char* symbol)
     {
-        IntPtr ptrhService = new IntPtr(hService);
-        ServiceManaged.UnregisterSymbol(ptrhService, new string(symbol));
+        ServiceManaged.UnregisterSymbol(new IntPtr(hService), new string(symbol));
     }
     #endregion
 }
