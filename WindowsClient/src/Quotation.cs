@@ -59,12 +59,11 @@ namespace WindowsClient
 
         void OnPropertyChanged(string property)
         {
-            var changed = new PropertyChangedEventArgs(property);
             // Copying the delegate first keeps an unsubscribe on another thread from nulling it
             // between the check and the call.
             var handlers = PropertyChanged;
             if (handlers != null)
-                handlers(this, changed);
+                handlers(this, new PropertyChangedEventArgs(property));
         }
     }
 }
